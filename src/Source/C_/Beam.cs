@@ -18,10 +18,10 @@ public class Beam : Node
 
     public void prepareBeam()
     {
-        string[] temp = (string[])this.customData[this.storey.id];
-        if (temp != null)
+        string[] tempData = (string[])this.customData[this.storey.id];
+        if (tempData != null)
         {
-            this.label = temp[0]; 
+            this.label = tempData[0]; 
         }
         float z1;
         float z2;

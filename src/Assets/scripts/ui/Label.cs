@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Label : Control {
+    public string Text = string.Empty;
+
+    protected override void DrawControl() {
+        GUI.Label(Bounds, Text, Style);
+    }
+}
