@@ -249,8 +249,8 @@ public class HostTests
     public void TwoClicksMoreThanHalfASecondApartAreNotADoubleClick()
     {
         Host host = Open("1");
-        Input.mousePosition = Camera.main.WorldToScreenPoint(Player.objects.First(o => o.name == "Column 3").GetComponent<BoxCollider>().center
-            + Player.objects.First(o => o.name == "Column 3").transform.position);
+        GameObject column = Player.objects.First(o => o.name == "Column 3");
+        Input.mousePosition = Camera.main.WorldToScreenPoint(column.transform.position + column.GetComponent<BoxCollider>().center);
         Input.mouseUp[0] = true;
         host.Frames(18);
         Input.mouseUp[0] = true;
