@@ -127,6 +127,28 @@ public class HostTests
     }
 
     [Fact]
+    public void FindingByLabelPassesOverAnElementWithNoLabel()
+    {
+        Host host = new Host(RuntimePlatform.WindowsWebPlayer, 96, 1024, 768);
+        string col = "<Col><Storey>1</Storey><DelZ><Top>0,0</Top><Bot>0,0</Bot></DelZ><Angle>0</Angle><Handles><Section>1,1</Section></Handles>"
+            + "<InsPts><Pt>{0},0</Pt><Pt>{0},0</Pt></InsPts><BotStorey>1,0</BotStorey>{1}</Col>";
+        string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "model.xml");
+        File.WriteAllText(file, "<Orion><Version><Type>Mobile</Type></Version>"
+            + "<Storeys><Storey Label=\"1. Kat\"><Id>1</Id><h>300</h><z>300</z><Flag>-1</Flag></Storey></Storeys>"
+            + "<ElmSections><ESec><Handle>1</Handle><Label>S40/40</Label><b>40,40</b><e>0,0</e>"
+            + "<NGons><NGon><vtx>-20,-20,0</vtx><vtx>20,-20,0</vtx><vtx>20,20,0</vtx><vtx>-20,20,0</vtx></NGon></NGons></ESec></ElmSections><Columns>"
+            + string.Format(col, 0, "") + string.Format(col, 500,
+                "<CustomData><Storey Etiket=\"C2\" Tip=\"Kolon: C2\" Kat=\"Kat: 1\" Bilgi=\"\"><Id>1</Id></Storey></CustomData>")
+            + "</Columns></Orion>");
+        host.Command("send BeginParsing file://" + file);
+
+        host.Command("click Secim_Column");
+        host.Command("type C2, 1");
+        Assert.Equal("C2", Marked(host).label);
+        Assert.DoesNotContain(Debug.lines, l => l.StartsWith("Error"));
+    }
+
+    [Fact]
     public void StoreyDataShowsNameLevelAndHeight()
     {
         Host host = Open("2");

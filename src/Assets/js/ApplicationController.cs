@@ -682,8 +682,8 @@ public class ApplicationController : MonoBehaviour
     {
         foreach (Node n in nodes)
         {
-            if (n.label.Equals(etiket)
-                && n.label != null)
+            if (n.label != null
+                && n.label.Equals(etiket))
             {
                 n.goToNode();
             }
