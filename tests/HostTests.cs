@@ -212,6 +212,12 @@ public class HostTests
         host.Command("frames 60");
         Assert.Equal(target.ToString(), Cam().Target.position.ToString());
         Assert.Equal(0f, cam.forward.x, 2);
+
+        // A shake where only the turn differs still turns the camera all the way back.
+        host.Command("drag left 10 0");
+        host.Command("shake");
+        host.Command("frames 60");
+        Assert.Equal(0f, cam.forward.x, 2);
     }
 
     [Fact]

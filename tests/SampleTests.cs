@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -69,6 +70,22 @@ public class SampleTests
         Assert.Equal(3.48f, slabs[1].mesh.bounds.max.y, 3);
         Assert.Equal(3, slabs[2].points.Count);
         Assert.Equal(new Vector3(0, 4, 0), (Vector3)slabs[2].points[2]);
+
+        // A top storey with Flag 0 has no storey above to copy.
+        Assert.Empty(((Storey)((Hashtable)Parse(Head.Replace("-1", "0") + "</Orion>")["Storeys"])[1]).columns);
+
+        // A ground beam stands on its level: with one offset, both ends sit alike whatever each section's depth.
+        string sections = "<ElmSections><ESec><Handle>1</Handle><Label>A</Label><b>50,25</b><e>10,0</e></ESec>"
+            + "<ESec><Handle>2</Handle><Label>B</Label><b>30,25</b><e>10,0</e></ESec></ElmSections>";
+        Beam beam = (Beam)((Hashtable)Parse(Head + sections + "<Beams><Beam><BeamType>1</BeamType><Storey>0</Storey><Handles><Member>1</Member></Handles>"
+            + "<SectionHandle>1,2</SectionHandle><InsPts><Pt>0,0</Pt><Pt>400,0</Pt></InsPts></Beam></Beams></Orion>")["Beams"])[0];
+        Assert.Equal(beam.mesh.vertices.Where(v => v.x < 2).Min(v => v.y), beam.mesh.vertices.Where(v => v.x > 2).Min(v => v.y), 3);
+
+        // Numbers read the same whatever the machine's locale.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(3.005f, ((Storey)((Hashtable)Parse(Head.Replace("<z>300<", "<z>300.5<") + "</Orion>")["Storeys"])[1]).z, 4); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

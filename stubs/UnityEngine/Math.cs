@@ -99,6 +99,13 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
+        // The angle in degrees of the turn from a to b; 0 where they differ only by float rounding.
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w);
+            return dot > 0.999999f ? 0 : (float)Math.Acos(dot) * 2 / Mathf.Deg2Rad;
+        }
+
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);

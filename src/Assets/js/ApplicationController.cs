@@ -332,9 +332,15 @@ public class ApplicationController : MonoBehaviour
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.LoadXml(www.text);
-                fileParse(doc);
-                isLoadingVisible = false;
+                try
+                {
+                    doc.LoadXml(www.text);
+                    fileParse(doc);
+                }
+                finally
+                {
+                    isLoadingVisible = false;
+                }
             }
             else
             {
@@ -548,7 +554,7 @@ public class ApplicationController : MonoBehaviour
                 buttonStyle.normal.background = fullScreenButton;
                 float width = fullScreenButton.width;
                 float height = fullScreenButton.height;
-                if (GUI.Button(new Rect(Screen.width / 2 - ((width / 2) * scaleFactor * 0.3f), Screen.height - height * scaleFactor * 0.3f, (width * scaleFactor * 0.3f), (width * scaleFactor * 0.3f)), string.Empty, buttonStyle))
+                if (GUI.Button(new Rect(Screen.width / 2 - ((width / 2) * scaleFactor * 0.3f), Screen.height - height * scaleFactor * 0.3f, (width * scaleFactor * 0.3f), (height * scaleFactor * 0.3f)), string.Empty, buttonStyle))
                 {
                     if (hideAllGUI == true)
                         hideAllGUI = false;
@@ -1003,6 +1009,11 @@ public class ApplicationController : MonoBehaviour
                     this.storeysDesiredFlipRange = -262f * scaleFactor;
                 }
             }
+        }
+        else
+        {
+            GUILayout.EndVertical();
+            GUILayout.EndArea();
         }
         GUI.EndGroup();
     }

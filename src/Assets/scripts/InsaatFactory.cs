@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Xml;
+using System.Globalization;
 
 public class InsaatFactory {
 
@@ -41,7 +42,7 @@ public class InsaatFactory {
 				copyStoreyId = currStorey.flag;
 			}
 
-			if(copyStoreyId>=0){
+			if(copyStoreyId>=0 && storeys[copyStoreyId]!=null){
 				Storey baseStorey = (Storey)storeys[copyStoreyId];
 				copyStorey(baseStorey,ref currStorey);
 			}
@@ -177,7 +178,7 @@ public class InsaatFactory {
 			wall.storey = (Storey)((Hashtable)entityObjects["Storeys"])[int.Parse(node.SelectSingleNode("Storey").InnerText)];
 			wall.storey.walls.Add(wall);
 
-			wall.wallAngle = float.Parse(node.SelectSingleNode("Angle").InnerText);
+			wall.wallAngle = float.Parse(node.SelectSingleNode("Angle").InnerText, CultureInfo.InvariantCulture);
 
 			Vector2 sections = (extractSectionsData(node.SelectSingleNode("Handles/Section").InnerText));
 			if(((Hashtable)entityObjects["ElementSections"]).ContainsKey((int)sections.x))
@@ -244,7 +245,7 @@ public class InsaatFactory {
 				Debug.Log("Error no storey called: "+ storeyId);
 			}
 
-			rib.h = float.Parse(node.SelectSingleNode("h").InnerText)/100;
+			rib.h = float.Parse(node.SelectSingleNode("h").InnerText, CultureInfo.InvariantCulture)/100;
 
 			if(node.SelectSingleNode("zSlab")!=null){
 				rib.slabZ = extractVector2Data(node.SelectSingleNode("zSlab").InnerText);
@@ -319,7 +320,7 @@ public class InsaatFactory {
 				Debug.Log("Error no storey called: "+ storeyId);
 			}
 
-			slab.h = float.Parse(node.SelectSingleNode("h").InnerText)/100;
+			slab.h = float.Parse(node.SelectSingleNode("h").InnerText, CultureInfo.InvariantCulture)/100;
 			if(node.SelectSingleNode("zSlab")!=null){
 				slab.slabZ = extractVector2Data(node.SelectSingleNode("zSlab").InnerText);
 			}
@@ -497,7 +498,7 @@ public class InsaatFactory {
 
 			//Angle
 			if(node.SelectSingleNode("Angle")!=null){
-				col.colAngle = float.Parse(node.SelectSingleNode("Angle").InnerText);
+				col.colAngle = float.Parse(node.SelectSingleNode("Angle").InnerText, CultureInfo.InvariantCulture);
 			}
 
 			//Sections
@@ -613,8 +614,8 @@ public class InsaatFactory {
 			Storey storey = new Storey();
 			storey.id = int.Parse(node.SelectSingleNode("Id").InnerText);
 			storey.label = node.Attributes.GetNamedItem("Label").Value;
-			storey.h = float.Parse(node.SelectSingleNode("h").InnerText)/100;
-			storey.z = float.Parse(node.SelectSingleNode("z").InnerText)/100;
+			storey.h = float.Parse(node.SelectSingleNode("h").InnerText, CultureInfo.InvariantCulture)/100;
+			storey.z = float.Parse(node.SelectSingleNode("z").InnerText, CultureInfo.InvariantCulture)/100;
 			storey.flag = int.Parse(node.SelectSingleNode("Flag").InnerText);
 
 			if(storey.id == 1 && storeys[0]!=null){
@@ -667,10 +668,10 @@ public class InsaatFactory {
 		for (int i = 0; i < sPoint.Length; i++) {
 			switch (i) {
 			case 0:
-				point.x = float.Parse (sPoint [i])/100;
+				point.x = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 1:
-				point.y = float.Parse (sPoint [i])/100;
+				point.y = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			default:
 				break;
@@ -686,13 +687,13 @@ public class InsaatFactory {
 		for (int i = 0; i < sPoint.Length; i++) {
 			switch (i) {
 			case 0:
-				point.x = float.Parse (sPoint [i])/100;
+				point.x = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 1:
-				point.y = float.Parse (sPoint [i])/100;
+				point.y = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 2:
-				point.z = float.Parse (sPoint [i])/100;
+				point.z = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			default:
 				break;
@@ -706,7 +707,7 @@ public class InsaatFactory {
 		string[] sPoint = values.Split(new char[]{','});
 		float[] data = new float[sPoint.Length];
 		for (int i = 0; i < sPoint.Length; i++) {
-			data [i] = float.Parse (sPoint [i])/100;
+			data [i] = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 		}
 		return data;
 	}
@@ -717,10 +718,10 @@ public class InsaatFactory {
 		for (int i = 0; i < sPoint.Length; i++) {
 			switch (i) {
 			case 0:
-				point.x = float.Parse (sPoint [i])/100;
+				point.x = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 1:
-				point.y = float.Parse (sPoint [i])/100;
+				point.y = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			default:
 				break;
@@ -736,10 +737,10 @@ public class InsaatFactory {
 		for (int i = 0; i < sPoint.Length; i++) {
 			switch (i) {
 			case 0:
-				point.x = float.Parse (sPoint [i])/100;
+				point.x = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 1:
-				point.y = float.Parse (sPoint [i])/100;
+				point.y = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			default:
 				break;
@@ -755,13 +756,13 @@ public class InsaatFactory {
 		for (int i = 0; i < sPoint.Length; i++) {
 			switch (i) {
 			case 0:
-				point.x = float.Parse (sPoint [i])/100;
+				point.x = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 1:
-				point.y = float.Parse (sPoint [i])/100;
+				point.y = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			case 2:
-				point.z = float.Parse (sPoint [i])/100;
+				point.z = float.Parse (sPoint [i], CultureInfo.InvariantCulture)/100;
 				break;
 			default:
 				break;

@@ -35,7 +35,7 @@ public class Beam : Node
             else
             {
                 z1 = this.storey.z + this.delZ.x + this.sectionPt1.b.x;
-                z2 = this.storey.z + this.delZ.y + this.sectionPt1.b.x;
+                z2 = this.storey.z + this.delZ.y + this.sectionPt2.b.x;
             }
         }
         else

@@ -22,7 +22,7 @@ public class NodeBehaviour : MonoBehaviour
                 if (Input.touchCount == 1)
                 {
                     Touch firstTouch = Input.GetTouch(0);
-                    if (firstTouch.tapCount > 1)
+                    if (firstTouch.tapCount > 1 && firstTouch.phase == TouchPhase.Ended)
                     {
                         RaycastHit hit;
                         Ray ray = Camera.mainCamera.ScreenPointToRay(firstTouch.position);

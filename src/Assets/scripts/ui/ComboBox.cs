@@ -8,6 +8,7 @@ using UnityEngine;
 public class ComboBox {
     private int selectedItemIndex = 0;
     private bool[] results;
+    private Vector2 scrollPosition;
     public int List(Rect rect, string buttonText, GUIContent[] listContent, GUIStyle listStyle) {
         return List(rect, new GUIContent(buttonText), listContent, "button", "box", listStyle);
     }
@@ -22,10 +23,13 @@ public class ComboBox {
         results = new bool[listContent.Length];
 
         GUILayout.BeginArea(new Rect(10 * appController.scaleFactor, 40 * appController.scaleFactor, 60 * appController.scaleFactor, 100 * appController.scaleFactor), string.Empty);
-        GUILayout.BeginScrollView(new Vector2(0,0), false, true, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, GUI.skin.box);
+        scrollPosition = GUILayout.BeginScrollView(scrollPosition, false, true, GUI.skin.horizontalScrollbar, GUI.skin.verticalScrollbar, GUI.skin.box);
         for (int i = 0; i < listContent.Length; ++i)
         {
-            GUILayout.Toggle(results[i], listContent[i]);
+            if (GUILayout.Toggle(results[i], listContent[i]))
+            {
+                selectedItemIndex = i;
+            }
         }
 
         GUILayout.EndScrollView();

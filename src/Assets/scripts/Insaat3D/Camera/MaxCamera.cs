@@ -107,7 +107,8 @@ public class MaxCamera : MonoBehaviour, ICamera
             target.position = Vector3.Lerp(target.position, desiredTarget, t);
             distance = Mathf.Lerp(distance, desiredDistance, t);
             rotation = Quaternion.Lerp(rotation, desiredRotation, t);
-            isAnimating = Vector3.Distance(target.position, desiredTarget) + Mathf.Abs(distance - desiredDistance) > 0.01f;
+            isAnimating = Vector3.Distance(target.position, desiredTarget) + Mathf.Abs(distance - desiredDistance)
+                + Quaternion.Angle(rotation, desiredRotation) > 0.01f;
         }
         place();
     }

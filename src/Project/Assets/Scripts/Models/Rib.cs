@@ -165,6 +165,7 @@ public class Rib : Node
         mesh = new Mesh();
         mesh.vertices = vertices;
         mesh.triangles = tris1;
+        mesh.uv = uv;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         gameObject = new GameObject("Slab " + id);

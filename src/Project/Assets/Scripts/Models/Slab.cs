@@ -173,6 +173,7 @@ public class Slab : Node
         mesh = new Mesh();
         mesh.vertices = vertices;
         mesh.triangles = tris1;
+        mesh.uv = uv;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         gameObject = new GameObject("Slab " + id);
