@@ -132,7 +132,7 @@ public class ApplicationController : MonoBehaviour
 
     public void OnButtonClickHandler(object sender, System.EventArgs e)
     {
-        string style = ((FlipperButton)sender).style.name.ToString();
+        string style = ((FlipperButton)sender).style.name;
 
         if (style.Equals("Ribs"))
         {

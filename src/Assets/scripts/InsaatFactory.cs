@@ -198,7 +198,7 @@ public class InsaatFactory {
 			if(node.SelectSingleNode("BotStorey")!=null){
 				Vector2 bottomData = extractVector2Data(node.SelectSingleNode("BotStorey").InnerText)*100;
 				int  bottomStoreyID = (int)Mathf.Max(wall.storey.id - Mathf.Max(bottomData.x,bottomData.y),0);
-				wall.bottomStorey = (Storey)((Hashtable)entityObjects["Storeys"])[(int)bottomStoreyID];
+				wall.bottomStorey = (Storey)((Hashtable)entityObjects["Storeys"])[bottomStoreyID];
 			}
 
 			foreach (XmlNode node2 in node.SelectNodes("InsPts/Pt")) {
@@ -289,7 +289,7 @@ public class InsaatFactory {
 					string[] vals = new string[node3.Attributes.Count];
 					for (int i = 0; i < node3.Attributes.Count; i++) {
 						XmlNode attrNode = node3.Attributes.Item(i);
-						vals[i] = attrNode.InnerText.ToString();
+						vals[i] = attrNode.InnerText;
 					}
 					rib.customData.Add(handle,vals);
 				}
@@ -362,7 +362,7 @@ public class InsaatFactory {
 					string[] vals = new string[node3.Attributes.Count];
 					for (int i = 0; i < node3.Attributes.Count; i++) {
 						XmlNode attrNode = node3.Attributes.Item(i);
-						vals[i] = attrNode.InnerText.ToString();
+						vals[i] = attrNode.InnerText;
 					}
 					slab.customData.Add(handle,vals);
 				}
@@ -457,7 +457,7 @@ public class InsaatFactory {
 					string[] vals = new string[node3.Attributes.Count];
 					for (int i = 0; i < node3.Attributes.Count; i++) {
 						XmlNode attrNode = node3.Attributes.Item(i);
-						vals[i] = attrNode.InnerText.ToString();
+						vals[i] = attrNode.InnerText;
 					}
 					beam.customData.Add(handle,vals);
 				}
@@ -542,7 +542,7 @@ public class InsaatFactory {
 					string[] vals = new string[node3.Attributes.Count];
 					for (int i = 0; i < node3.Attributes.Count; i++) {
 						XmlNode attrNode = node3.Attributes.Item(i);
-						vals[i] = attrNode.InnerText.ToString();
+						vals[i] = attrNode.InnerText;
 					}
 					col.customData.Add(handle,vals);
 				}

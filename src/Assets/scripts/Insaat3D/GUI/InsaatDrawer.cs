@@ -146,14 +146,14 @@ public class InsaatDrawer : MonoBehaviour {
 				wallCombiner[j].transform = wallMeshFilters[j].transform.localToWorldMatrix;
 				wallMeshFilters[j].gameObject.active = true;
 			}
-			wallCombine.gameObject.AddComponent<MeshRenderer>();
-			wallCombine.gameObject.GetComponent<MeshRenderer>().material = wallMaterial;
+			wallCombine.AddComponent<MeshRenderer>();
+			wallCombine.GetComponent<MeshRenderer>().material = wallMaterial;
 			MeshFilter finalizedWall = wallCombine.AddComponent<MeshFilter>();
 			finalizedWall.mesh.CombineMeshes(wallCombiner);
 			finalizedWall.mesh.RecalculateBounds();
 			finalizedWall.mesh.RecalculateNormals();
 			finalizedWall.mesh.Optimize();
-			wallCombine.gameObject.active = true;
+			wallCombine.active = true;
 			wallCombine.transform.parent = storey.gameObject.transform;
 		}
 		

@@ -104,8 +104,8 @@ public class Slab : Node
             {
 
                 Vector3 pt = ((Vector3)points[i]);
-                p1[i] = new Vector3(pt.x, pt.y, topZ + (float)delz[i]);
-                p2[i] = new Vector3(pt.x, pt.y, botZ + (float)delz[i]);
+                p1[i] = new Vector3(pt.x, pt.y, topZ + delz[i]);
+                p2[i] = new Vector3(pt.x, pt.y, botZ + delz[i]);
             }
         }
 
