@@ -159,8 +159,7 @@ public class Beam : Node
             k1 += 6;
             for (int i = 0; i < array.Count; i++)
             {
-                Vector3 temp = (Vector3)array[i];
-                vertices[k] = new Vector3(temp.x, temp.y, temp.z);
+                vertices[k] = (Vector3)array[i];
                 k++;
             }
             tri[k1] = k - 4;
@@ -176,7 +175,6 @@ public class Beam : Node
         mesh.triangles = tri;
         mesh.uv = uvs;
         mesh.uv1 = uvs;
-        mesh.uv = uvs;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         //creating object

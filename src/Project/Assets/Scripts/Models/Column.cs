@@ -44,13 +44,11 @@ public class Column : Node
         Vector3 tempVec3;
         for (int i = 0; i < pSectionUp.Length; i++)
         {
-            tempVec3 = (Vector3)((ArrayList)sectionUp.NGons[0])[i];
-            pSectionUp[i] = tempVec3;
+            pSectionUp[i] = (Vector3)((ArrayList)sectionUp.NGons[0])[i];
         }
         for (int i = 0; i < pSectionDwn.Length; i++)
         {
-            tempVec3 = (Vector3)((ArrayList)sectionDown.NGons[0])[i];
-            pSectionDwn[i] = tempVec3;
+            pSectionDwn[i] = (Vector3)((ArrayList)sectionDown.NGons[0])[i];
         }
         int[] tri1 = new Triangulator(pSectionUp).Triangulate();
         int[] tri2 = new Triangulator(pSectionDwn).Triangulate();

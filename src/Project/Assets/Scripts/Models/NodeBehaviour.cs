@@ -39,8 +39,7 @@ public class NodeBehaviour : MonoBehaviour
             }
             else
             {
-                bool dbl = Input.GetMouseButtonUp(0);
-                if (dbl)
+                if (Input.GetMouseButtonUp(0))
                 {
                     if ((Time.time - doubleClickStart) < 0.5f)
                     {

@@ -152,8 +152,7 @@ public class Wall : Node
         {
             for (int i = quad.Count - 1; i >= 0; i--)
             {
-                Vector3 vert = (Vector3)quad[i];
-                vertices[index] = new Vector3(vert.x, vert.y, vert.z);
+                vertices[index] = (Vector3)quad[i];
                 index++;
 
             }
@@ -171,8 +170,7 @@ public class Wall : Node
 
             for (int i = 0; i < quad.Count; i++)
             {
-                Vector3 vert = (Vector3)quad[i];
-                vertices[index] = new Vector3(vert.x, vert.y, vert.z);
+                vertices[index] = (Vector3)quad[i];
                 index++;
 
             }
