@@ -25,7 +25,7 @@ public class ApplicationController : MonoBehaviour
     private bool showStoreys = false;
     public bool hideAllGUI = false;
     private ShowItem lastSelection;
-    private TouchScreenKeyboard keyboard2;
+    private TouchScreenKeyboard infoKeyboard;
     private float layersFlipRange;
     private float layersDesiredFlipRange;
     private float storeysFlipRange;
@@ -887,19 +887,19 @@ public class ApplicationController : MonoBehaviour
 
         if (selection != ShowItem.None)
         {
-            this.keyboard2 = TouchScreenKeyboard.Open(string.Empty,
+            this.infoKeyboard = TouchScreenKeyboard.Open(string.Empty,
                 TouchScreenKeyboardType.Default);
             lastSelection = selection;
         }
 
-        if (this.keyboard2 != null)
+        if (this.infoKeyboard != null)
         {
-            if (this.keyboard2.done)
+            if (this.infoKeyboard.done)
             {
-                ShowItemInfo(this.keyboard2.text.Trim());
+                ShowItemInfo(this.infoKeyboard.text.Trim());
                 kat = -1;
                 lastSelection = ShowItem.None;
-                this.keyboard2 = null;
+                this.infoKeyboard = null;
             }
         }
 
@@ -975,7 +975,7 @@ public class ApplicationController : MonoBehaviour
 
             if (showStoreys) 
             {
-                this.keyboard2 = TouchScreenKeyboard.Open(string.Empty,
+                this.infoKeyboard = TouchScreenKeyboard.Open(string.Empty,
                     TouchScreenKeyboardType.NumberPad);
                 this.lastSelection = ShowItem.Storeys;
             }

@@ -78,8 +78,8 @@ public class InsaatDrawer : MonoBehaviour {
 		}
 
 		Debug.Log("Clearing Beams");
-		foreach (Beam gameObject in beams.Values) {
-			DestroyObject(gameObject.gameObject);
+		foreach (Beam b in beams.Values) {
+			DestroyObject(b.gameObject);
 		}
 
 		Debug.Log("Clearing Walls");
@@ -88,9 +88,9 @@ public class InsaatDrawer : MonoBehaviour {
 		}
 
 		Debug.Log("Clearing Columns");
-		foreach (Column gameObject in columns.Values)
+		foreach (Column c in columns.Values)
 		{
-			DestroyObject(gameObject.gameObject);
+			DestroyObject(c.gameObject);
 		}
 
 

@@ -18,10 +18,10 @@ public class Beam : Node
 
     public void prepareBeam()
     {
-        string[] tempData = (string[])this.customData[this.storey.id];
-        if (tempData != null)
+        string[] data = (string[])this.customData[this.storey.id];
+        if (data != null)
         {
-            this.label = tempData[0]; 
+            this.label = data[0]; 
         }
         float z1;
         float z2;
@@ -181,11 +181,11 @@ public class Beam : Node
         this.gameObject = new GameObject("Beam " + this.id);
         MeshFilter mf = (MeshFilter)this.gameObject.AddComponent("MeshFilter");
         BoxCollider col = (BoxCollider)this.gameObject.AddComponent("BoxCollider");
-        NodeBehaviour colObj = (NodeBehaviour)this.gameObject.AddComponent("NodeBehaviour");
+        NodeBehaviour nodeBehaviour = (NodeBehaviour)this.gameObject.AddComponent("NodeBehaviour");
         col.center = this.mesh.bounds.center;
         col.size = this.mesh.bounds.size;
         col.isTrigger = true;
-        colObj.NodeSelected += new NodeBehaviour.OnNodeSelectedHandler(this.OnNodeSelectedHandler);
+        nodeBehaviour.NodeSelected += new NodeBehaviour.OnNodeSelectedHandler(this.OnNodeSelectedHandler);
         mf.mesh = this.mesh;
         this.objectCenter = this.mesh.bounds.center;
     }

@@ -23,10 +23,10 @@ public class Column : Node
 
     public void prepareColumn()
     {
-        string[] temp = (string[])this.customData[this.storey.id];
-        if (temp != null)
+        string[] data = (string[])this.customData[this.storey.id];
+        if (data != null)
         {
-            this.label = temp[0];
+            this.label = data[0];
         }
         float top = storey.z + colDeltaZtop;
         float bot;
@@ -40,8 +40,8 @@ public class Column : Node
         }
         Vector3[] pSectionUp = new Vector3[((ArrayList)sectionUp.NGons[0]).Count];
         Vector3[] pSectionDwn = new Vector3[((ArrayList)sectionDown.NGons[0]).Count];
-        Vector2 tempVec = new Vector2((up.x + bottom.x) / 2, (up.y + bottom.y) / 2);
-        Vector3 tempVec3;
+        Vector2 center = new Vector2((up.x + bottom.x) / 2, (up.y + bottom.y) / 2);
+        Vector3 sectionPoint;
         for (int i = 0; i < pSectionUp.Length; i++)
         {
             pSectionUp[i] = (Vector3)((ArrayList)sectionUp.NGons[0])[i];
@@ -61,24 +61,24 @@ public class Column : Node
 
         for (int i = 0; i < pSectionUp.Length; i++)
         {
-            tempVec3 = (Vector3)((ArrayList)sectionUp.NGons[0])[i];
-            pSectionUp[i] = new Vector3((up.x + tempVec3.x) - tempVec.x, top + tempVec3.z, (up.y + tempVec3.y) - tempVec.y);
+            sectionPoint = (Vector3)((ArrayList)sectionUp.NGons[0])[i];
+            pSectionUp[i] = new Vector3((up.x + sectionPoint.x) - center.x, top + sectionPoint.z, (up.y + sectionPoint.y) - center.y);
         }
         for (int i = 0; i < pSectionDwn.Length; i++)
         {
-            tempVec3 = (Vector3)((ArrayList)sectionDown.NGons[0])[i];
-            pSectionDwn[i] = new Vector3((bottom.x + tempVec3.x) - tempVec.x, bot + tempVec3.z, (bottom.y + tempVec3.y) - tempVec.y);
+            sectionPoint = (Vector3)((ArrayList)sectionDown.NGons[0])[i];
+            pSectionDwn[i] = new Vector3((bottom.x + sectionPoint.x) - center.x, bot + sectionPoint.z, (bottom.y + sectionPoint.y) - center.y);
         }
         //Up And Bottom
         Vector3[] allVertices = new Vector3[((pSectionUp.Length + pSectionDwn.Length)) * 3];
         int[] allTri = new int[((pSectionUp.Length + pSectionDwn.Length)) * 3 + tri1.Length + tri2.Length];
-        int temp1 = 0;
+        int vertCount = 0;
         for (int i = 0; i < 3; i++)
         {
-            pSectionUp.CopyTo(allVertices, temp1);
-            temp1 += pSectionUp.Length;
-            pSectionDwn.CopyTo(allVertices, temp1);
-            temp1 += pSectionDwn.Length;
+            pSectionUp.CopyTo(allVertices, vertCount);
+            vertCount += pSectionUp.Length;
+            pSectionDwn.CopyTo(allVertices, vertCount);
+            vertCount += pSectionDwn.Length;
         }
         Vector2[] allUvs = new Vector2[(pSectionUp.Length + pSectionDwn.Length) * 3];
         //set uvs values
@@ -139,13 +139,13 @@ public class Column : Node
         this.gameObject = new GameObject("Column " + this.id);
         MeshFilter mf = (MeshFilter)this.gameObject.AddComponent("MeshFilter");
         BoxCollider col = (BoxCollider)this.gameObject.AddComponent("BoxCollider");
-        NodeBehaviour colObj = (NodeBehaviour)this.gameObject.AddComponent("NodeBehaviour");
+        NodeBehaviour nodeBehaviour = (NodeBehaviour)this.gameObject.AddComponent("NodeBehaviour");
         col.center = this.mesh.bounds.center;
         col.size = this.mesh.bounds.size;
         col.isTrigger = true;
-        colObj.NodeSelected += new NodeBehaviour.OnNodeSelectedHandler(this.OnNodeSelectedHandler);
+        nodeBehaviour.NodeSelected += new NodeBehaviour.OnNodeSelectedHandler(this.OnNodeSelectedHandler);
         this.gameObject.transform.rotation = Quaternion.AngleAxis(-colAngle, new Vector3(0, 1, 0));
-        this.gameObject.transform.position = new Vector3(tempVec.x, this.gameObject.transform.position.y, tempVec.y);
+        this.gameObject.transform.position = new Vector3(center.x, this.gameObject.transform.position.y, center.y);
         mf.mesh = mesh;
         this.objectCenter = new Vector3(
             this.gameObject.transform.position.x + col.center.x,

@@ -59,8 +59,8 @@ public class Wall : Node
         if (data != null)
             label = data[0];
 
-        ArrayList refinedZDown = (ArrayList)sectionUp.NGons[0];
-        ArrayList refinedZUp = (ArrayList)sectionDown.NGons[0];
+        ArrayList sectionUpPoints = (ArrayList)sectionUp.NGons[0];
+        ArrayList sectionDownPoints = (ArrayList)sectionDown.NGons[0];
         float rad = Mathf.Atan2(insPts[0].y - insPts[1].y, insPts[0].x - insPts[1].x);
 
         wallAngle = rad * 180 / Mathf.PI;
@@ -78,28 +78,28 @@ public class Wall : Node
 
         if (Mathf.Abs(insPts[0].x - insPts[1].x) > Mathf.Abs(insPts[0].y - insPts[1].y))
         {
-            pUp[0] = new Vector3(((Vector3)refinedZDown[0]).x, storey.z + delZ.top.x, ((Vector3)refinedZDown[0]).y);
-            pUp[1] = new Vector3(((Vector3)refinedZDown[1]).x, storey.z + delZ.top.y, ((Vector3)refinedZDown[1]).y);
-            pUp[2] = new Vector3(((Vector3)refinedZDown[2]).x, storey.z + delZ.top.y, ((Vector3)refinedZDown[2]).y);
-            pUp[3] = new Vector3(((Vector3)refinedZDown[3]).x, storey.z + delZ.top.x, ((Vector3)refinedZDown[3]).y);
+            pUp[0] = new Vector3(((Vector3)sectionUpPoints[0]).x, storey.z + delZ.top.x, ((Vector3)sectionUpPoints[0]).y);
+            pUp[1] = new Vector3(((Vector3)sectionUpPoints[1]).x, storey.z + delZ.top.y, ((Vector3)sectionUpPoints[1]).y);
+            pUp[2] = new Vector3(((Vector3)sectionUpPoints[2]).x, storey.z + delZ.top.y, ((Vector3)sectionUpPoints[2]).y);
+            pUp[3] = new Vector3(((Vector3)sectionUpPoints[3]).x, storey.z + delZ.top.x, ((Vector3)sectionUpPoints[3]).y);
 
-            pDown[0] = new Vector3(gap.x + ((Vector3)refinedZUp[0]).x, bottomZ + delZ.bottom.x, gap.y + ((Vector3)refinedZUp[0]).y);
-            pDown[1] = new Vector3(gap.x + ((Vector3)refinedZUp[1]).x, bottomZ + delZ.bottom.y, gap.y + ((Vector3)refinedZUp[1]).y);
-            pDown[2] = new Vector3(gap.x + ((Vector3)refinedZUp[2]).x, bottomZ + delZ.bottom.y, gap.y + ((Vector3)refinedZUp[2]).y);
-            pDown[3] = new Vector3(gap.x + ((Vector3)refinedZUp[3]).x, bottomZ + delZ.bottom.x, gap.y + ((Vector3)refinedZUp[3]).y);
+            pDown[0] = new Vector3(gap.x + ((Vector3)sectionDownPoints[0]).x, bottomZ + delZ.bottom.x, gap.y + ((Vector3)sectionDownPoints[0]).y);
+            pDown[1] = new Vector3(gap.x + ((Vector3)sectionDownPoints[1]).x, bottomZ + delZ.bottom.y, gap.y + ((Vector3)sectionDownPoints[1]).y);
+            pDown[2] = new Vector3(gap.x + ((Vector3)sectionDownPoints[2]).x, bottomZ + delZ.bottom.y, gap.y + ((Vector3)sectionDownPoints[2]).y);
+            pDown[3] = new Vector3(gap.x + ((Vector3)sectionDownPoints[3]).x, bottomZ + delZ.bottom.x, gap.y + ((Vector3)sectionDownPoints[3]).y);
 
         }
         else
         {
-            pUp[0] = new Vector3(((Vector3)refinedZDown[0]).x, storey.z + delZ.top.x, ((Vector3)refinedZDown[0]).y);
-            pUp[1] = new Vector3(((Vector3)refinedZDown[1]).x, storey.z + delZ.top.y, ((Vector3)refinedZDown[1]).y);
-            pUp[2] = new Vector3(((Vector3)refinedZDown[2]).x, storey.z + delZ.top.y, ((Vector3)refinedZDown[2]).y);
-            pUp[3] = new Vector3(((Vector3)refinedZDown[3]).x, storey.z + delZ.top.x, ((Vector3)refinedZDown[3]).y);
+            pUp[0] = new Vector3(((Vector3)sectionUpPoints[0]).x, storey.z + delZ.top.x, ((Vector3)sectionUpPoints[0]).y);
+            pUp[1] = new Vector3(((Vector3)sectionUpPoints[1]).x, storey.z + delZ.top.y, ((Vector3)sectionUpPoints[1]).y);
+            pUp[2] = new Vector3(((Vector3)sectionUpPoints[2]).x, storey.z + delZ.top.y, ((Vector3)sectionUpPoints[2]).y);
+            pUp[3] = new Vector3(((Vector3)sectionUpPoints[3]).x, storey.z + delZ.top.x, ((Vector3)sectionUpPoints[3]).y);
 
-            pDown[0] = new Vector3(gap.y + ((Vector3)refinedZUp[0]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)refinedZUp[0]).y);
-            pDown[1] = new Vector3(gap.y + ((Vector3)refinedZUp[1]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)refinedZUp[1]).y);
-            pDown[2] = new Vector3(gap.y + ((Vector3)refinedZUp[2]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)refinedZUp[2]).y);
-            pDown[3] = new Vector3(gap.y + ((Vector3)refinedZUp[3]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)refinedZUp[3]).y);
+            pDown[0] = new Vector3(gap.y + ((Vector3)sectionDownPoints[0]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)sectionDownPoints[0]).y);
+            pDown[1] = new Vector3(gap.y + ((Vector3)sectionDownPoints[1]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)sectionDownPoints[1]).y);
+            pDown[2] = new Vector3(gap.y + ((Vector3)sectionDownPoints[2]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)sectionDownPoints[2]).y);
+            pDown[3] = new Vector3(gap.y + ((Vector3)sectionDownPoints[3]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)sectionDownPoints[3]).y);
 
 
         }
