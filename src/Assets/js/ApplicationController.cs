@@ -486,7 +486,7 @@ public class ApplicationController : MonoBehaviour
         }
  
         isInfoWindowVisible = false;
-        windowScroll = new Vector2(0, 0);
+        windowScroll = Vector2.zero;
 
         this.storeysFlipRange = -262f * scaleFactor;
         this.storeysDesiredFlipRange = -262f * scaleFactor;

@@ -180,7 +180,7 @@ public class InsaatFactory {
 
 			wall.wallAngle = float.Parse(node.SelectSingleNode("Angle").InnerText, CultureInfo.InvariantCulture);
 
-			Vector2 sections = (extractSectionsData(node.SelectSingleNode("Handles/Section").InnerText));
+			Vector2 sections = extractSectionsData(node.SelectSingleNode("Handles/Section").InnerText);
 			if(((Hashtable)entityObjects["ElementSections"]).ContainsKey((int)sections.x))
 				wall.sectionUp = (ElementSection)((Hashtable)entityObjects["ElementSections"])[(int)sections.x];
 			else 
@@ -275,9 +275,9 @@ public class InsaatFactory {
 				}
 			}
 
-			if((((Hashtable)entityObjects["SlabHoles"]).Values.Count) > 0){
+			if(((Hashtable)entityObjects["SlabHoles"]).Values.Count > 0){
 				foreach (SlabHole hole in ((Hashtable)entityObjects["SlabHoles"]).Values) {
-					if(hole.slabHandle == (int.Parse(rib.member)))
+					if(hole.slabHandle == int.Parse(rib.member))
 						rib.slabHoles.Add(hole);
 				}
 			}
@@ -349,9 +349,9 @@ public class InsaatFactory {
 				}
 			}
 
-			if((((Hashtable)entityObjects["SlabHoles"]).Values.Count) > 0){
+			if(((Hashtable)entityObjects["SlabHoles"]).Values.Count > 0){
 				foreach (SlabHole hole in ((Hashtable)entityObjects["SlabHoles"]).Values) {
-					if(hole.slabHandle == (int.Parse(slab.member)))
+					if(hole.slabHandle == int.Parse(slab.member))
 						slab.slabHoles.Add(hole);
 				}
 			}
@@ -502,7 +502,7 @@ public class InsaatFactory {
 			}
 
 			//Sections
-			Vector2 sections = (extractSectionsData(node.SelectSingleNode("Handles/Section").InnerText));
+			Vector2 sections = extractSectionsData(node.SelectSingleNode("Handles/Section").InnerText);
 			if(elementSections.ContainsKey((int)sections.x))
 				col.sectionUp = (ElementSection)((Hashtable)entityObjects["ElementSections"])[(int)sections.x];
 			else 
@@ -577,7 +577,7 @@ public class InsaatFactory {
 			Grid grid = new Grid();
 			grid.label = node.Attributes.GetNamedItem("Label").Value;
 			if(node.SelectSingleNode("LabelCode")!=null)
-				grid.labelAt = (Grid.LabelAt)(int.Parse(node.SelectSingleNode("LabelCode").InnerText));
+				grid.labelAt = (Grid.LabelAt)int.Parse(node.SelectSingleNode("LabelCode").InnerText);
 			else  grid.labelAt = Grid.LabelAt.Both;
 
 			//foreach point

@@ -70,8 +70,8 @@ public class Column : Node
             pSectionDwn[i] = new Vector3((bottom.x + sectionPoint.x) - center.x, bot + sectionPoint.z, (bottom.y + sectionPoint.y) - center.y);
         }
         //Up And Bottom
-        Vector3[] allVertices = new Vector3[((pSectionUp.Length + pSectionDwn.Length)) * 3];
-        int[] allTri = new int[((pSectionUp.Length + pSectionDwn.Length)) * 3 + tri1.Length + tri2.Length];
+        Vector3[] allVertices = new Vector3[(pSectionUp.Length + pSectionDwn.Length) * 3];
+        int[] allTri = new int[(pSectionUp.Length + pSectionDwn.Length) * 3 + tri1.Length + tri2.Length];
         int vertCount = 0;
         for (int i = 0; i < 3; i++)
         {
@@ -104,7 +104,7 @@ public class Column : Node
             {
                 sup = start;
             }
-            allTri[allTriStart] = (sup) + border * (pSectionUp.Length + pSectionDwn.Length);
+            allTri[allTriStart] = sup + border * (pSectionUp.Length + pSectionDwn.Length);
             allTriStart += 1;
             allTri[allTriStart] = sup + pSectionUp.Length + border * (pSectionUp.Length + pSectionDwn.Length);
             allTriStart += 1;
@@ -144,7 +144,7 @@ public class Column : Node
         col.size = this.mesh.bounds.size;
         col.isTrigger = true;
         nodeBehaviour.NodeSelected += new NodeBehaviour.OnNodeSelectedHandler(this.OnNodeSelectedHandler);
-        this.gameObject.transform.rotation = Quaternion.AngleAxis(-colAngle, new Vector3(0, 1, 0));
+        this.gameObject.transform.rotation = Quaternion.AngleAxis(-colAngle, Vector3.up);
         this.gameObject.transform.position = new Vector3(center.x, this.gameObject.transform.position.y, center.y);
         mf.mesh = mesh;
         this.objectCenter = new Vector3(

@@ -156,14 +156,14 @@ public class Slab : Node
         for (int i = toff; i < toff + p1.Length; i++)
         {
             int j = i + 1;
-            if (j == toff + p1.Length) { j = (toff); }
-            tris1[unit] = (j) + (ut * (p1.Length + p2.Length)); unit++;
-            tris1[unit] = (j) + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
-            tris1[unit] = (i) + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
+            if (j == toff + p1.Length) { j = toff; }
+            tris1[unit] = j + (ut * (p1.Length + p2.Length)); unit++;
+            tris1[unit] = j + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
+            tris1[unit] = i + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
 
-            tris1[unit] = (i) + (ut * (p1.Length + p2.Length)); unit++;
-            tris1[unit] = (j) + (ut * (p1.Length + p2.Length)); unit++;
-            tris1[unit] = (i) + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
+            tris1[unit] = i + (ut * (p1.Length + p2.Length)); unit++;
+            tris1[unit] = j + (ut * (p1.Length + p2.Length)); unit++;
+            tris1[unit] = i + p1.Length + (ut * (p1.Length + p2.Length)); unit++;
 
             if (ut == 0) { ut = 1; } else { ut = 0; }
         }

@@ -96,10 +96,10 @@ public class Wall : Node
             pUp[2] = new Vector3(((Vector3)sectionUpPoints[2]).x, storey.z + delZ.top.y, ((Vector3)sectionUpPoints[2]).y);
             pUp[3] = new Vector3(((Vector3)sectionUpPoints[3]).x, storey.z + delZ.top.x, ((Vector3)sectionUpPoints[3]).y);
 
-            pDown[0] = new Vector3(gap.y + ((Vector3)sectionDownPoints[0]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)sectionDownPoints[0]).y);
-            pDown[1] = new Vector3(gap.y + ((Vector3)sectionDownPoints[1]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)sectionDownPoints[1]).y);
-            pDown[2] = new Vector3(gap.y + ((Vector3)sectionDownPoints[2]).x, bottomZ + delZ.bottom.y, -(gap.x) + ((Vector3)sectionDownPoints[2]).y);
-            pDown[3] = new Vector3(gap.y + ((Vector3)sectionDownPoints[3]).x, bottomZ + delZ.bottom.x, -(gap.x) + ((Vector3)sectionDownPoints[3]).y);
+            pDown[0] = new Vector3(gap.y + ((Vector3)sectionDownPoints[0]).x, bottomZ + delZ.bottom.x, -gap.x + ((Vector3)sectionDownPoints[0]).y);
+            pDown[1] = new Vector3(gap.y + ((Vector3)sectionDownPoints[1]).x, bottomZ + delZ.bottom.y, -gap.x + ((Vector3)sectionDownPoints[1]).y);
+            pDown[2] = new Vector3(gap.y + ((Vector3)sectionDownPoints[2]).x, bottomZ + delZ.bottom.y, -gap.x + ((Vector3)sectionDownPoints[2]).y);
+            pDown[3] = new Vector3(gap.y + ((Vector3)sectionDownPoints[3]).x, bottomZ + delZ.bottom.x, -gap.x + ((Vector3)sectionDownPoints[3]).y);
 
 
         }
@@ -208,7 +208,7 @@ public class Wall : Node
         collider.isTrigger = true;
         nodeBehaviour.NodeSelected += this.OnNodeSelectedHandler;
 
-        gameObject.transform.rotation = Quaternion.AngleAxis(180 - wallAngle, new Vector3(0, 1, 0));
+        gameObject.transform.rotation = Quaternion.AngleAxis(180 - wallAngle, Vector3.up);
         gameObject.transform.position = new Vector3(insPts[0].x, gameObject.transform.position.y, insPts[0].y);
         meshFilter.mesh = mesh;
 
